@@ -176,7 +176,7 @@ class riff44{
         duration = 1.0*wavdatalength/nAvgBytesPerSec;
         // A "sample" here means one frame, with both channels. Example: 176400 data bytes divided
         // by a block align of 4 gives 44100 samples.
-        numberOfSamples = wavdatalength/nBlockAlign;
+        numberOfSamples = wavdata.Length/nBlockAlign;
 
         Console.WriteLine("");
         Console.WriteLine("This appears to be a valid RIFF WAV header");
@@ -284,8 +284,8 @@ class riff44{
                     long pos = msdata.Position+wavdataposition;
 
 
-                    // The return values of these reads are not checked. If the data block is
-                    // short, the buffers keep the bytes from the previous frame.
+                    // The return values of these reads are not checked. The range check above
+                    // keeps every chosen frame inside the data bytes that were read.
                     msdata.Read(leftChannelSample3,0,3);
                     msdata.Read(rightChannelSample3,0,3);
                     // manual sign extension in 2's complement arithmetic, from 24 bit value in left and right channels to  32 bit int

@@ -108,6 +108,18 @@ public class riff44Tests{
         Assert.Contains(listing, output);
     }
 
+    [Fact]
+    public void CutShortDataOffersOnlyTheFramesRead(){
+        // The data chunk says 20 bytes (5 frames), but the file ends after 2 frames.
+        byte[] wav = Wav(2, 16, Frames16, declared: 20);
+        string output = Run(wav, "1\n2\nY\nN\n").Output;
+        Assert.Contains("(1 to 2)", output);
+        Assert.Matches(@"\n +30 +2 +-32768 +32767 ", output);
+        output = Run(wav, "1\n5\nY\nN\n").Output;
+        Assert.Contains("Sample specifier is out of range", output);
+        Assert.DoesNotContain("Exception", output);
+    }
+
     public static TheoryData<byte[], string, string> Refusals => new TheoryData<byte[], string, string>{
         { null, "", "File not found" },
         { Wav(2, 16, null), "", "Not a valid WAV file format supported by this converter" },
