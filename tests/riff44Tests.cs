@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
-using System.Text;
 using Xunit;
 
 // Each case starts the built program as its own process, because Main keeps the display mode in
