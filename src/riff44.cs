@@ -99,7 +99,7 @@ class riff44{
         try{
 
             // read wav file information into byte arrays and numeric variables
-            using (BinaryReader binr = new BinaryReader(fileinfo.Open(FileMode.Open))){
+            using (BinaryReader binr = new BinaryReader(fileinfo.Open(FileMode.Open, FileAccess.Read, FileShare.ReadWrite))){
 
                 // read preview block
                 bb = binr.ReadBytes(bb.Length);
@@ -136,13 +136,13 @@ class riff44{
                 
 
                 // Chunks are skipped until a "data" tag turns up. Each skipped chunk is a 4-byte
-                // tag, then a 4-byte size, then that many bytes. The ReadBytes(4) in the condition
-                // uses up the tag, so a match leaves the stream on the data size field. If the
-                // file ends first, the ReadInt32 below throws and the catch reports an invalid
-                // file.
+                // tag, then a 4-byte size, then that many bytes and a pad byte if the size is
+                // odd. The ReadBytes(4) in the condition uses up the tag, so a match leaves the
+                // stream on the data size field. If the file ends first, the ReadInt32 below
+                // throws and the catch reports an invalid file.
                 while (binr.PeekChar()!=-1 && ! CompareBytearrays(cdata, binr.ReadBytes(4))){
                     sfactsize=binr.ReadInt32();
-                    binr.ReadBytes(sfactsize);
+                    binr.ReadBytes(sfactsize+(sfactsize&1));
                     Console.WriteLine("\nSkipping subchunk of size {0} bytes",sfactsize);
                 }
 

@@ -25,10 +25,12 @@ public class riff44Tests{
     }
 
     // Runs "dotnet riff44.dll [arg]" in a new temporary folder, with the file name t.wav and then
-    // the answers on standard input. Returns what it printed and the folder.
-    static (string Output, string Dir) Run(byte[] wav, string answers, string arg=null){
+    // the answers on standard input. With held, this process keeps t.wav open meanwhile, as
+    // another program might. Returns what it printed and the folder.
+    static (string Output, string Dir) Run(byte[] wav, string answers, string arg=null, bool held=false){
         string dir = Directory.CreateTempSubdirectory("riff44").FullName;
         if (wav!=null) File.WriteAllBytes(Path.Combine(dir, "t.wav"), wav);
+        using FileStream holder = held ? File.Open(Path.Combine(dir, "t.wav"), FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite) : null;
         ProcessStartInfo psi = new ProcessStartInfo("dotnet"){
             WorkingDirectory = dir, RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true
         };
@@ -53,6 +55,8 @@ public class riff44Tests{
         Assert.Contains("Byte position at start of samples: 58 bytes  (0x3A)", output);
         string hash = string.Concat(SHA1.HashData(data).Select(b => b.ToString("X2")+" "));
         Assert.Contains("SHA-1 hash of the sample data chunk is:\n"+hash+"\n", output);
+        output = Run(Wav(2, 16, data), "1\n2\nN\nN\n", held: true).Output;
+        Assert.Contains("This appears to be a valid RIFF WAV header", output);
     }
 
     [Fact]
