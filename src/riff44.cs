@@ -82,16 +82,16 @@ class riff44{
 
         // initialize maxima and minima
         // 24 bit case:
-        int maxLeftSample = Int32.MaxValue;
-        int maxRightSample = Int32.MaxValue;
-        int minLeftSample = Int32.MinValue;
-        int minRightSample = Int32.MinValue;
+        int minLeftSample = Int32.MaxValue;
+        int minRightSample = Int32.MaxValue;
+        int maxLeftSample = Int32.MinValue;
+        int maxRightSample = Int32.MinValue;
 
         // 16 bit case
-        short maxLeftI16Sample = 32767;
-        short maxRightI16Sample = 32767;
-        short minLeftI16Sample = -32768;
-        short minRightI16Sample = -32768;
+        short minLeftI16Sample = 32767;
+        short minRightI16Sample = 32767;
+        short maxLeftI16Sample = -32768;
+        short maxRightI16Sample = -32768;
 
         long wavdataposition;
         byte[] wavdata;
@@ -262,22 +262,22 @@ class riff44{
                 msdata.Position=(nStart-1)*nBlockAlign;
 
                 // initialize maxima and minima
-                maxLeftSample = Int32.MaxValue;
-                maxRightSample = Int32.MaxValue;
-                minLeftSample = Int32.MinValue;
-                minRightSample = Int32.MinValue;
+                minLeftSample = Int32.MaxValue;
+                minRightSample = Int32.MaxValue;
+                maxLeftSample = Int32.MinValue;
+                maxRightSample = Int32.MinValue;
 
-                int nlmaxsample=nStart;
                 int nlminsample=nStart;
-                int nrmaxsample=nStart;
+                int nlmaxsample=nStart;
                 int nrminsample=nStart;
+                int nrmaxsample=nStart;
 
                 // If every sample in the range is equal, the peaks keep these starting positions
                 // and the number nStart.
-                long plmax=msdata.Position+wavdataposition;
                 long plmin=msdata.Position+wavdataposition;
-                long prmax=msdata.Position+wavdataposition;
+                long plmax=msdata.Position+wavdataposition;
                 long prmin=msdata.Position+wavdataposition;
+                long prmax=msdata.Position+wavdataposition;
 
 
                 for (nc=nStart;nc<=nEnd;nc++){
@@ -308,32 +308,30 @@ class riff44{
                     }
 
 
-                    // The names are swapped: "min" variables keep the largest value seen and are
-                    // printed as "Max" below, while "max" variables keep the smallest and are
-                    // printed as "Min". They start at Int32.MinValue and Int32.MaxValue, so the
+                    // The maxima start at Int32.MinValue and the minima at Int32.MaxValue, so the
                     // first sample always replaces both.
-                    if (leftChannelSample > minLeftSample){
-                        minLeftSample = leftChannelSample;
-                        nlminsample=nc;
-                        plmin=pos;
-                    }
-
-                    if (leftChannelSample < maxLeftSample){
+                    if (leftChannelSample > maxLeftSample){
                         maxLeftSample = leftChannelSample;
                         nlmaxsample=nc;
                         plmax=pos;
                     }
 
-                    if (rightChannelSample > minRightSample){
-                        minRightSample = rightChannelSample;
-                        nrminsample=nc;
-                        prmin=pos;
+                    if (leftChannelSample < minLeftSample){
+                        minLeftSample = leftChannelSample;
+                        nlminsample=nc;
+                        plmin=pos;
                     }
 
-                    if (rightChannelSample < maxRightSample){
+                    if (rightChannelSample > maxRightSample){
                         maxRightSample = rightChannelSample;
                         nrmaxsample=nc;
                         prmax=pos;
+                    }
+
+                    if (rightChannelSample < minRightSample){
+                        minRightSample = rightChannelSample;
+                        nrminsample=nc;
+                        prmin=pos;
                     }
 
                 }
@@ -345,17 +343,17 @@ class riff44{
                 // two digits, which are the sign extension. Example: -1 gives "FFFFFFFF" and
                 // prints "FFFFFF".
                 Console.WriteLine("Position: {0,-12:X2}  Sample: {1,-12}  Value: {2,-9}  (0x{3:X6})",
-                                   (int)plmin,nlminsample,minLeftSample,minLeftSample.ToString("X8").Substring(2));
+                                   (int)plmax,nlmaxsample,maxLeftSample,maxLeftSample.ToString("X8").Substring(2));
                 Console.WriteLine("Left Channel Min:");
                 Console.WriteLine("Position: {0,-12:X2}  Sample: {1,-12}  Value: {2,-9}  (0x{3:X6})",
-                                   (int)plmax, nlmaxsample,maxLeftSample,maxLeftSample.ToString("X8").Substring(2));
+                                   (int)plmin, nlminsample,minLeftSample,minLeftSample.ToString("X8").Substring(2));
                 Console.WriteLine("");
                 Console.WriteLine("Right Channel Max:");
                 Console.WriteLine("Position: {0,-12:X2}  Sample: {1,-12}  Value: {2,-9}  (0x{3:X6})",
-                                   (int)prmin,nrminsample,minRightSample, minRightSample.ToString("X8").Substring(2));
+                                   (int)prmax,nrmaxsample,maxRightSample, maxRightSample.ToString("X8").Substring(2));
                 Console.WriteLine("Right Channel Min:");
                 Console.WriteLine("Position: {0,-12:X2}  Sample: {1,-12}  Value: {2,-9}  (0x{3:X6})",
-                                   (int)prmax, nrmaxsample,maxRightSample, maxRightSample.ToString("X8").Substring(2));
+                                   (int)prmin, nrminsample,minRightSample, minRightSample.ToString("X8").Substring(2));
 
             } else {
 
@@ -367,26 +365,26 @@ class riff44{
                 Console.WriteLine("");            
                 Console.WriteLine("     Byte(hex)      Sample #        Left Channel       Right Channel");
 
-                // br wraps msdata, so setting this position also moves msdata. The plmax..prmin
+                // br wraps msdata, so setting this position also moves msdata. The plmin..prmax
                 // lines below read that same position.
                 br.BaseStream.Position=(nStart-1)*nBlockAlign;
 
 
                 // initialize maxima and minima
-                maxLeftI16Sample = 32767;
-                maxRightI16Sample = 32767;
-                minLeftI16Sample = -32768;
-                minRightI16Sample = -32768;
+                minLeftI16Sample = 32767;
+                minRightI16Sample = 32767;
+                maxLeftI16Sample = -32768;
+                maxRightI16Sample = -32768;
 
-                int nlmaxsample=nStart;
                 int nlminsample=nStart;
-                int nrmaxsample=nStart;
+                int nlmaxsample=nStart;
                 int nrminsample=nStart;
+                int nrmaxsample=nStart;
 
-                long plmax=msdata.Position+wavdataposition;
                 long plmin=msdata.Position+wavdataposition;
-                long prmax=msdata.Position+wavdataposition;
+                long plmax=msdata.Position+wavdataposition;
                 long prmin=msdata.Position+wavdataposition;
+                long prmax=msdata.Position+wavdataposition;
 
 
                 for (nc=nStart;nc<=nEnd;nc++){
@@ -413,30 +411,28 @@ class riff44{
                                            pos, nc, leftChannelI16Sample,rightChannelI16Sample);
                     }
 
-                    // This uses the same swapped naming as the 24-bit branch: "min" variables
-                    // track the largest value and are printed under "Max".
-                    if (leftChannelI16Sample > minLeftI16Sample){
-                        minLeftI16Sample = leftChannelI16Sample;
-                        nlminsample=nc;
-                        plmin=pos;
-                    }
-
-                    if (leftChannelI16Sample < maxLeftI16Sample){
+                    if (leftChannelI16Sample > maxLeftI16Sample){
                         maxLeftI16Sample = leftChannelI16Sample;
                         nlmaxsample=nc;
                         plmax=pos;
                     }
 
-                    if (rightChannelI16Sample > minRightI16Sample){
-                        minRightI16Sample = rightChannelI16Sample;
-                        nrminsample=nc;
-                        prmin=pos;
+                    if (leftChannelI16Sample < minLeftI16Sample){
+                        minLeftI16Sample = leftChannelI16Sample;
+                        nlminsample=nc;
+                        plmin=pos;
                     }
 
-                    if (rightChannelI16Sample < maxRightI16Sample){
+                    if (rightChannelI16Sample > maxRightI16Sample){
                         maxRightI16Sample = rightChannelI16Sample;
                         nrmaxsample=nc;
                         prmax=pos;
+                    }
+
+                    if (rightChannelI16Sample < minRightI16Sample){
+                        minRightI16Sample = rightChannelI16Sample;
+                        nrminsample=nc;
+                        prmin=pos;
                     }
 
                 }
@@ -446,17 +442,17 @@ class riff44{
                 Console.WriteLine("Left Channel Max:");
                 // X4 on a short prints its 16-bit two's complement form. Example: -1 prints FFFF.
                 Console.WriteLine("Position: {0,-12:X2}  Sample: {1,-12}  Value: {2,-9}  (0x{3:X4})",
-                                   (int)plmin,nlminsample,minLeftI16Sample, minLeftI16Sample);
+                                   (int)plmax,nlmaxsample,maxLeftI16Sample, maxLeftI16Sample);
                 Console.WriteLine("Left Channel Min:");
                 Console.WriteLine("Position: {0,-12:X2}  Sample: {1,-12}  Value: {2,-9}  (0x{3:X4})",
-                                   (int)plmax, nlmaxsample,maxLeftI16Sample,maxLeftI16Sample);
+                                   (int)plmin, nlminsample,minLeftI16Sample,minLeftI16Sample);
                 Console.WriteLine("");
                 Console.WriteLine("Right Channel Max:");
                 Console.WriteLine("Position: {0,-12:X2}  Sample: {1,-12}  Value: {2,-9}  (0x{3:X4})",
-                                   (int)prmin,nrminsample,minRightI16Sample, minRightI16Sample);
+                                   (int)prmax,nrmaxsample,maxRightI16Sample, maxRightI16Sample);
                 Console.WriteLine("Right Channel Min:");
                 Console.WriteLine("Position: {0,-12:X2}  Sample: {1,-12}  Value: {2,-9}  (0x{3:X4})",
-                                   (int)prmax, nrmaxsample,maxRightI16Sample, maxRightI16Sample);
+                                   (int)prmin, nrminsample,minRightI16Sample, minRightI16Sample);
             }
 
         }
@@ -501,20 +497,20 @@ class riff44{
                 msdata.Position=(nStart-1)*nBlockAlign;
 
                 // initialize maxima and minima
-                maxLeftSample = Int32.MaxValue;
-                maxRightSample = Int32.MaxValue;
-                minLeftSample = Int32.MinValue;
-                minRightSample = Int32.MinValue;
+                minLeftSample = Int32.MaxValue;
+                minRightSample = Int32.MaxValue;
+                maxLeftSample = Int32.MinValue;
+                maxRightSample = Int32.MinValue;
 
-                int nlmaxsample=nStart;
                 int nlminsample=nStart;
-                int nrmaxsample=nStart;
+                int nlmaxsample=nStart;
                 int nrminsample=nStart;
+                int nrmaxsample=nStart;
 
-                long plmax=msdata.Position+wavdataposition;
                 long plmin=msdata.Position+wavdataposition;
-                long prmax=msdata.Position+wavdataposition;
+                long plmax=msdata.Position+wavdataposition;
                 long prmin=msdata.Position+wavdataposition;
+                long prmax=msdata.Position+wavdataposition;
 
 
                 for (nc=nStart;nc<=nEnd;nc++){
@@ -538,28 +534,28 @@ class riff44{
                                            pos, nc, leftChannelSample,rightChannelSample);
                     }
 
-                    if (leftChannelSample > minLeftSample){
-                        minLeftSample = leftChannelSample;
-                        nlminsample=nc;
-                        plmin=pos;
-                    }
-
-                    if (leftChannelSample < maxLeftSample){
+                    if (leftChannelSample > maxLeftSample){
                         maxLeftSample = leftChannelSample;
                         nlmaxsample=nc;
                         plmax=pos;
                     }
 
-                    if (rightChannelSample > minRightSample){
-                        minRightSample = rightChannelSample;
-                        nrminsample=nc;
-                        prmin=pos;
+                    if (leftChannelSample < minLeftSample){
+                        minLeftSample = leftChannelSample;
+                        nlminsample=nc;
+                        plmin=pos;
                     }
 
-                    if (rightChannelSample < maxRightSample){
+                    if (rightChannelSample > maxRightSample){
                         maxRightSample = rightChannelSample;
                         nrmaxsample=nc;
                         prmax=pos;
+                    }
+
+                    if (rightChannelSample < minRightSample){
+                        minRightSample = rightChannelSample;
+                        nrminsample=nc;
+                        prmin=pos;
                     }
 
                 }
@@ -568,17 +564,17 @@ class riff44{
                 mylog.WriteLine("");
                 mylog.WriteLine("Left Channel Max:");
                 mylog.WriteLine("Position: {0,-12:X2}  Sample: {1,-12}  Value: {2,-9}  (0x{3:X6})",
-                                   (int)plmin,nlminsample,minLeftSample,minLeftSample.ToString("X8").Substring(2));
+                                   (int)plmax,nlmaxsample,maxLeftSample,maxLeftSample.ToString("X8").Substring(2));
                 mylog.WriteLine("Left Channel Min:");
                 mylog.WriteLine("Position: {0,-12:X2}  Sample: {1,-12}  Value: {2,-9}  (0x{3:X6})",
-                                   (int)plmax, nlmaxsample,maxLeftSample,maxLeftSample.ToString("X8").Substring(2));
+                                   (int)plmin, nlminsample,minLeftSample,minLeftSample.ToString("X8").Substring(2));
                 mylog.WriteLine("");
                 mylog.WriteLine("Right Channel Max:");
                 mylog.WriteLine("Position: {0,-12:X2}  Sample: {1,-12}  Value: {2,-9}  (0x{3:X6})",
-                                   (int)prmin,nrminsample,minRightSample, minRightSample.ToString("X8").Substring(2));
+                                   (int)prmax,nrmaxsample,maxRightSample, maxRightSample.ToString("X8").Substring(2));
                 mylog.WriteLine("Right Channel Min:");
                 mylog.WriteLine("Position: {0,-12:X2}  Sample: {1,-12}  Value: {2,-9}  (0x{3:X6})",
-                                   (int)prmax, nrmaxsample,maxRightSample, maxRightSample.ToString("X8").Substring(2));
+                                   (int)prmin, nrminsample,minRightSample, minRightSample.ToString("X8").Substring(2));
 
             } else {
 
@@ -593,20 +589,20 @@ class riff44{
                 br.BaseStream.Position=(nStart-1)*nBlockAlign;
 
                 // initialize maxima and minima
-                maxLeftI16Sample = 32767;
-                maxRightI16Sample = 32767;
-                minLeftI16Sample = -32768;
-                minRightI16Sample = -32768;
+                minLeftI16Sample = 32767;
+                minRightI16Sample = 32767;
+                maxLeftI16Sample = -32768;
+                maxRightI16Sample = -32768;
 
-                int nlmaxsample=nStart;
                 int nlminsample=nStart;
-                int nrmaxsample=nStart;
+                int nlmaxsample=nStart;
                 int nrminsample=nStart;
+                int nrmaxsample=nStart;
 
-                long plmax=msdata.Position+wavdataposition;
                 long plmin=msdata.Position+wavdataposition;
-                long prmax=msdata.Position+wavdataposition;
+                long plmax=msdata.Position+wavdataposition;
                 long prmin=msdata.Position+wavdataposition;
+                long prmax=msdata.Position+wavdataposition;
 
 
                 for (nc=nStart;nc<=nEnd;nc++){
@@ -628,28 +624,28 @@ class riff44{
                                            pos, nc, leftChannelI16Sample,rightChannelI16Sample);
                     }
 
-                    if (leftChannelI16Sample > minLeftI16Sample){
-                        minLeftI16Sample = leftChannelI16Sample;
-                        nlminsample=nc;
-                        plmin=pos;
-                    }
-
-                    if (leftChannelI16Sample < maxLeftI16Sample){
+                    if (leftChannelI16Sample > maxLeftI16Sample){
                         maxLeftI16Sample = leftChannelI16Sample;
                         nlmaxsample=nc;
                         plmax=pos;
                     }
 
-                    if (rightChannelI16Sample > minRightI16Sample){
-                        minRightI16Sample = rightChannelI16Sample;
-                        nrminsample=nc;
-                        prmin=pos;
+                    if (leftChannelI16Sample < minLeftI16Sample){
+                        minLeftI16Sample = leftChannelI16Sample;
+                        nlminsample=nc;
+                        plmin=pos;
                     }
 
-                    if (rightChannelI16Sample < maxRightI16Sample){
+                    if (rightChannelI16Sample > maxRightI16Sample){
                         maxRightI16Sample = rightChannelI16Sample;
                         nrmaxsample=nc;
                         prmax=pos;
+                    }
+
+                    if (rightChannelI16Sample < minRightI16Sample){
+                        minRightI16Sample = rightChannelI16Sample;
+                        nrminsample=nc;
+                        prmin=pos;
                     }
 
                 }
@@ -658,17 +654,17 @@ class riff44{
                 mylog.WriteLine("");
                 mylog.WriteLine("Left Channel Max:");
                 mylog.WriteLine("Position: {0,-12:X2}  Sample: {1,-12}  Value: {2,-9}  (0x{3:X4})",
-                                   (int)plmin,nlminsample,minLeftI16Sample, minLeftI16Sample);
+                                   (int)plmax,nlmaxsample,maxLeftI16Sample, maxLeftI16Sample);
                 mylog.WriteLine("Left Channel Min:");
                 mylog.WriteLine("Position: {0,-12:X2}  Sample: {1,-12}  Value: {2,-9}  (0x{3:X4})",
-                                   (int)plmax, nlmaxsample,maxLeftI16Sample,maxLeftI16Sample);
+                                   (int)plmin, nlminsample,minLeftI16Sample,minLeftI16Sample);
                 mylog.WriteLine("");
                 mylog.WriteLine("Right Channel Max:");
                 mylog.WriteLine("Position: {0,-12:X2}  Sample: {1,-12}  Value: {2,-9}  (0x{3:X4})",
-                                   (int)prmin,nrminsample,minRightI16Sample, minRightI16Sample);
+                                   (int)prmax,nrmaxsample,maxRightI16Sample, maxRightI16Sample);
                 mylog.WriteLine("Right Channel Min:");
                 mylog.WriteLine("Position: {0,-12:X2}  Sample: {1,-12}  Value: {2,-9}  (0x{3:X4})",
-                                   (int)prmax, nrmaxsample,maxRightI16Sample, maxRightI16Sample);
+                                   (int)prmin, nrminsample,minRightI16Sample, minRightI16Sample);
             }
 
             }
