@@ -63,10 +63,10 @@ class riff44{
         int nSamplesPerSec = 0;
         int nAvgBytesPerSec = 0;
         short nBlockAlign = 0;
-        short ni16        = 0;
+        short nBitsPerSample = 0;
 
         byte[] cdata        = ascii.GetBytes("data");       // should contain "data"
-        int sfactsize      = 0;
+        int subchunksize   = 0;
         int wavdatalength  = 0;
 
         // other variables
@@ -125,7 +125,7 @@ class riff44{
                 nSamplesPerSec = binr.ReadInt32();
                 nAvgBytesPerSec= binr.ReadInt32();
                 nBlockAlign    = binr.ReadInt16();                   // block alignment
-                ni16           = binr.ReadInt16();                   // bits per sample
+                nBitsPerSample = binr.ReadInt16();                   // bits per sample
 
                 // read more header details if necessary
                 if (mheadersize!=16){
@@ -141,9 +141,9 @@ class riff44{
                 // stream on the data size field. If the file ends first, the ReadInt32 below
                 // throws and the catch reports an invalid file.
                 while (binr.PeekChar()!=-1 && ! CompareBytearrays(cdata, binr.ReadBytes(4))){
-                    sfactsize=binr.ReadInt32();
-                    binr.ReadBytes(sfactsize+(sfactsize&1));
-                    Console.WriteLine("\nSkipping subchunk of size {0} bytes",sfactsize);
+                    subchunksize=binr.ReadInt32();
+                    binr.ReadBytes(subchunksize+(subchunksize&1));
+                    Console.WriteLine("\nSkipping subchunk of size {0} bytes",subchunksize);
                 }
 
                 wavdatalength=binr.ReadInt32();
@@ -181,7 +181,7 @@ class riff44{
         Console.WriteLine("");
         Console.WriteLine("This appears to be a valid RIFF WAV header");
         Console.WriteLine("");
-        Console.WriteLine("Sampling Frequency: {0}     Bits Per Sample:  {1} ",nSamplesPerSec, ni16);
+        Console.WriteLine("Sampling Frequency: {0}     Bits Per Sample:  {1} ",nSamplesPerSec, nBitsPerSample);
         Console.WriteLine("Channels: {0}    nBlockAlign: {1}   wavdata size: {2} bytes",nchannels, nBlockAlign, wavdatalength);
         Console.WriteLine("Duration: {0:F3} sec    Samples: {1}    Time between samples: {2:F4} ms",duration, numberOfSamples, 1000.0/nSamplesPerSec);
         Console.WriteLine("Byte position at start of samples: {0} bytes  (0x{1:X2})",wavdataposition, wavdataposition);
@@ -193,7 +193,7 @@ class riff44{
                 return;
         }
 
-        if (ni16!=16 && ni16!=24){
+        if (nBitsPerSample!=16 && nBitsPerSample!=24){
                 Console.WriteLine("Showsamples only supports 16 or 24 bit sample size"); 
                 return;
         }
@@ -247,7 +247,7 @@ class riff44{
         if (showresults.Equals("Y")){
 
             Console.WriteLine("");
-            if (ni16==24){
+            if (nBitsPerSample==24){
 
                 Console.WriteLine("24 bit max possible value is:  {0}  (0x{1:X6})",(int)(Math.Pow(2,23)-1), (int)(Math.Pow(2,23)-1));
                 Console.WriteLine("24 bit min possible value is: {0}  (0x{1:X6})",-8388608, 0x800000);
@@ -472,7 +472,7 @@ class riff44{
             
             mylog.WriteLine("File:  {0}",filename);
             mylog.WriteLine("");
-            mylog.WriteLine("Sampling Frequency: {0}     Bits Per Sample:  {1} ",nSamplesPerSec, ni16);
+            mylog.WriteLine("Sampling Frequency: {0}     Bits Per Sample:  {1} ",nSamplesPerSec, nBitsPerSample);
             mylog.WriteLine("Channels: {0}    nBlockAlign: {1}   wavdata size: {2} bytes",nchannels, nBlockAlign, wavdatalength);
             mylog.WriteLine("Duration: {0:F3} sec    Samples: {1}    Time between samples: {2:F4} ms",duration, numberOfSamples, 1000.0/nSamplesPerSec);
             mylog.WriteLine("Byte position at start of samples: {0} bytes  (0x{1:X2})",wavdataposition, wavdataposition);
@@ -482,7 +482,7 @@ class riff44{
             mylog.WriteLine("Chosen end  sample to display:  {0}   ({1:F3} ms)",nEnd,  (1000.0*(nEnd-1.0)/nSamplesPerSec));
             mylog.WriteLine("");
 
-            if (ni16==24){
+            if (nBitsPerSample==24){
 
                 mylog.WriteLine("24 bit max possible value is:  {0}  (0x{1:X6})",(int)(Math.Pow(2,23)-1), (int)(Math.Pow(2,23)-1));
                 mylog.WriteLine("24 bit min possible value is: {0}  (0x{1:X6})",-8388608, 0x800000);
