@@ -343,21 +343,21 @@ class riff44{
                 // two digits, which are the sign extension. Example: -1 gives "FFFFFFFF" and
                 // prints "FFFFFF".
                 Console.WriteLine("Position: {0,-12:X2}  Sample: {1,-12}  Value: {2,-9}  (0x{3:X6})",
-                                   (int)plmax,nlmaxsample,maxLeftSample,maxLeftSample.ToString("X8").Substring(2));
+                                   plmax,nlmaxsample,maxLeftSample,maxLeftSample.ToString("X8").Substring(2));
                 Console.WriteLine("Left Channel Min:");
                 Console.WriteLine("Position: {0,-12:X2}  Sample: {1,-12}  Value: {2,-9}  (0x{3:X6})",
-                                   (int)plmin, nlminsample,minLeftSample,minLeftSample.ToString("X8").Substring(2));
+                                   plmin, nlminsample,minLeftSample,minLeftSample.ToString("X8").Substring(2));
                 Console.WriteLine("");
                 Console.WriteLine("Right Channel Max:");
                 Console.WriteLine("Position: {0,-12:X2}  Sample: {1,-12}  Value: {2,-9}  (0x{3:X6})",
-                                   (int)prmax,nrmaxsample,maxRightSample, maxRightSample.ToString("X8").Substring(2));
+                                   prmax,nrmaxsample,maxRightSample, maxRightSample.ToString("X8").Substring(2));
                 Console.WriteLine("Right Channel Min:");
                 Console.WriteLine("Position: {0,-12:X2}  Sample: {1,-12}  Value: {2,-9}  (0x{3:X6})",
-                                   (int)prmin, nrminsample,minRightSample, minRightSample.ToString("X8").Substring(2));
+                                   prmin, nrminsample,minRightSample, minRightSample.ToString("X8").Substring(2));
 
             } else {
 
-                Console.WriteLine("16 bit max possible value is:  {0}  (0x{1:X4})",32767, (short)32767);
+                Console.WriteLine("16 bit max possible value is:  {0}  (0x{1:X4})",32767, 32767);
                 Console.WriteLine("16 bit min possible value is: {0}  (0x{1:X4})",-32768, (short)(-32768));
 
                 Console.WriteLine("");
@@ -442,17 +442,17 @@ class riff44{
                 Console.WriteLine("Left Channel Max:");
                 // X4 on a short prints its 16-bit two's complement form. Example: -1 prints FFFF.
                 Console.WriteLine("Position: {0,-12:X2}  Sample: {1,-12}  Value: {2,-9}  (0x{3:X4})",
-                                   (int)plmax,nlmaxsample,maxLeftI16Sample, maxLeftI16Sample);
+                                   plmax,nlmaxsample,maxLeftI16Sample, maxLeftI16Sample);
                 Console.WriteLine("Left Channel Min:");
                 Console.WriteLine("Position: {0,-12:X2}  Sample: {1,-12}  Value: {2,-9}  (0x{3:X4})",
-                                   (int)plmin, nlminsample,minLeftI16Sample,minLeftI16Sample);
+                                   plmin, nlminsample,minLeftI16Sample,minLeftI16Sample);
                 Console.WriteLine("");
                 Console.WriteLine("Right Channel Max:");
                 Console.WriteLine("Position: {0,-12:X2}  Sample: {1,-12}  Value: {2,-9}  (0x{3:X4})",
-                                   (int)prmax,nrmaxsample,maxRightI16Sample, maxRightI16Sample);
+                                   prmax,nrmaxsample,maxRightI16Sample, maxRightI16Sample);
                 Console.WriteLine("Right Channel Min:");
                 Console.WriteLine("Position: {0,-12:X2}  Sample: {1,-12}  Value: {2,-9}  (0x{3:X4})",
-                                   (int)prmin, nrminsample,minRightI16Sample, minRightI16Sample);
+                                   prmin, nrminsample,minRightI16Sample, minRightI16Sample);
             }
 
         }
@@ -564,21 +564,21 @@ class riff44{
                 mylog.WriteLine("");
                 mylog.WriteLine("Left Channel Max:");
                 mylog.WriteLine("Position: {0,-12:X2}  Sample: {1,-12}  Value: {2,-9}  (0x{3:X6})",
-                                   (int)plmax,nlmaxsample,maxLeftSample,maxLeftSample.ToString("X8").Substring(2));
+                                   plmax,nlmaxsample,maxLeftSample,maxLeftSample.ToString("X8").Substring(2));
                 mylog.WriteLine("Left Channel Min:");
                 mylog.WriteLine("Position: {0,-12:X2}  Sample: {1,-12}  Value: {2,-9}  (0x{3:X6})",
-                                   (int)plmin, nlminsample,minLeftSample,minLeftSample.ToString("X8").Substring(2));
+                                   plmin, nlminsample,minLeftSample,minLeftSample.ToString("X8").Substring(2));
                 mylog.WriteLine("");
                 mylog.WriteLine("Right Channel Max:");
                 mylog.WriteLine("Position: {0,-12:X2}  Sample: {1,-12}  Value: {2,-9}  (0x{3:X6})",
-                                   (int)prmax,nrmaxsample,maxRightSample, maxRightSample.ToString("X8").Substring(2));
+                                   prmax,nrmaxsample,maxRightSample, maxRightSample.ToString("X8").Substring(2));
                 mylog.WriteLine("Right Channel Min:");
                 mylog.WriteLine("Position: {0,-12:X2}  Sample: {1,-12}  Value: {2,-9}  (0x{3:X6})",
-                                   (int)prmin, nrminsample,minRightSample, minRightSample.ToString("X8").Substring(2));
+                                   prmin, nrminsample,minRightSample, minRightSample.ToString("X8").Substring(2));
 
             } else {
 
-                mylog.WriteLine("16 bit max possible value is:  {0}  (0x{1:X4})",32767, (short)32767);
+                mylog.WriteLine("16 bit max possible value is:  {0}  (0x{1:X4})",32767, 32767);
                 mylog.WriteLine("16 bit min possible value is: {0}  (0x{1:X4})",-32768, (short)(-32768));
 
                 mylog.WriteLine("");
@@ -654,17 +654,17 @@ class riff44{
                 mylog.WriteLine("");
                 mylog.WriteLine("Left Channel Max:");
                 mylog.WriteLine("Position: {0,-12:X2}  Sample: {1,-12}  Value: {2,-9}  (0x{3:X4})",
-                                   (int)plmax,nlmaxsample,maxLeftI16Sample, maxLeftI16Sample);
+                                   plmax,nlmaxsample,maxLeftI16Sample, maxLeftI16Sample);
                 mylog.WriteLine("Left Channel Min:");
                 mylog.WriteLine("Position: {0,-12:X2}  Sample: {1,-12}  Value: {2,-9}  (0x{3:X4})",
-                                   (int)plmin, nlminsample,minLeftI16Sample,minLeftI16Sample);
+                                   plmin, nlminsample,minLeftI16Sample,minLeftI16Sample);
                 mylog.WriteLine("");
                 mylog.WriteLine("Right Channel Max:");
                 mylog.WriteLine("Position: {0,-12:X2}  Sample: {1,-12}  Value: {2,-9}  (0x{3:X4})",
-                                   (int)prmax,nrmaxsample,maxRightI16Sample, maxRightI16Sample);
+                                   prmax,nrmaxsample,maxRightI16Sample, maxRightI16Sample);
                 mylog.WriteLine("Right Channel Min:");
                 mylog.WriteLine("Position: {0,-12:X2}  Sample: {1,-12}  Value: {2,-9}  (0x{3:X4})",
-                                   (int)prmin, nrminsample,minRightI16Sample, minRightI16Sample);
+                                   prmin, nrminsample,minRightI16Sample, minRightI16Sample);
             }
 
             }
